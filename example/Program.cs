@@ -59,6 +59,14 @@ public static class Commands
         return false;
     }
 
+    /// <summary>GameUI's health dots, filled (●) or empty (○).</summary>
+    public static string Dots()
+    {
+        GameObject dots = GameObject.Find("node_health");
+        return dots == null ? "" : string.Concat(dots.transform.Cast<Transform>()
+            .Select(d => d.GetComponent<Image>().color == GameUI.Instance.healthFullColor ? '●' : '○'));
+    }
+
     static bool Number(string s, out float v) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) && float.IsFinite(v);
 
     /// <summary>One line: time, control, camera, player, health, buffs, counts, panels, damage numbers, sounds since the last line.</summary>
@@ -77,9 +85,7 @@ public static class Commands
                 .Where(b => b.Item2 > 0f).Select(b => $"{b.Item1}:{b.Item2:0.0}s"));
             s.Append($" buffs=[{buffs}]");
         }
-        GameObject dots = GameObject.Find("node_health");
-        if (dots != null && GameUI.Instance != null)
-            s.Append(" dots=" + string.Concat(dots.transform.Cast<Transform>().Select(d => d.GetComponent<Image>().color == GameUI.Instance.healthFullColor ? '●' : '○')));
+        s.Append(" dots=" + Dots());
         s.Append($" enemies={UnityEngine.Object.FindObjectsOfType<Enemy>().Length} pickups={UnityEngine.Object.FindObjectsOfType<Pickup>().Length} bullets={UnityEngine.Object.FindObjectsOfType<Bullet>().Length}");
         s.Append($" ui=[{string.Join(",", new[] { "node_menu", "node_fail" }.Where(n => GameObject.Find(n) != null))}]");
         s.Append($" damage=[{string.Join(",", UnityEngine.Object.FindObjectsOfType<DamageFloater>().Select(d => d.GetComponent<Text>().text))}]");
