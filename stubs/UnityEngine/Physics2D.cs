@@ -26,23 +26,65 @@ namespace UnityEngine
 
         internal Vector2 World(Vector2 local) => transform.TransformPoint(local);
 
-        // Separating axes: the shapes overlap unless some edge normal (or, for a circle, the
-        // line to the polygon's nearest corner) keeps their projections apart.
-        internal static bool Overlap(Collider2D a, Collider2D b)
+        /// <summary>A collider's outline this frame, with a circle around it and one inside it.</summary>
+        internal sealed class Shape
         {
-            Vector2[] pa = a.Outline(out Vector2 ca, out float ra), pb = b.Outline(out Vector2 cb, out float rb);
-            if ((ca - cb).magnitude > ra + rb) return false;
-            if (pa == null && pb == null) return true;
-            if (pa == null) { (pa, pb, ca, cb, ra, rb) = (pb, pa, cb, ca, rb, ra); }
-            if (pa.Length < 3) return false;
-            List<Vector2> axes = Normals(pa);
-            if (pb != null) axes.AddRange(Normals(pb));
-            else axes.Add(pa.OrderBy(p => (p - cb).sqrMagnitude).First() - cb);
-            foreach (Vector2 axis in axes.Where(n => n.sqrMagnitude > 1e-12f).Select(n => n.normalized))
+            public readonly Vector2[] corners;
+            public readonly Vector2 center;
+            public readonly float outer, inner;
+
+            public Shape(Collider2D c)
             {
-                float minA = pa.Min(p => Vector2.Dot(p, axis)), maxA = pa.Max(p => Vector2.Dot(p, axis));
-                float minB = pb == null ? Vector2.Dot(cb, axis) - rb : pb.Min(p => Vector2.Dot(p, axis));
-                float maxB = pb == null ? Vector2.Dot(cb, axis) + rb : pb.Max(p => Vector2.Dot(p, axis));
+                corners = c.Outline(out center, out outer);
+                inner = outer;
+                if (corners == null) return;
+                for (int i = 0; i < corners.Length; i++)
+                {
+                    Vector2 edge = corners[(i + 1) % corners.Length] - corners[i], to = center - corners[i];
+                    if (edge.sqrMagnitude > 1e-12f) inner = Mathf.Min(inner, Mathf.Abs(edge.x * to.y - edge.y * to.x) / edge.magnitude);
+                }
+            }
+
+            public bool Empty => corners != null && corners.Length < 3;
+
+            public void Project(Vector2 axis, out float min, out float max)
+            {
+                if (corners == null)
+                {
+                    float m = Vector2.Dot(center, axis);
+                    min = m - outer;
+                    max = m + outer;
+                    return;
+                }
+                min = float.MaxValue;
+                max = float.MinValue;
+                foreach (Vector2 p in corners)
+                {
+                    float m = Vector2.Dot(p, axis);
+                    min = Mathf.Min(min, m);
+                    max = Mathf.Max(max, m);
+                }
+            }
+        }
+
+        // Apart when the outer circles are, together when the inner circles meet; otherwise
+        // separating axes: some edge normal (or, for a circle, the line to the polygon's nearest
+        // corner) keeps the two projections apart.
+        internal static bool Overlap(Shape a, Shape b)
+        {
+            if (a.Empty || b.Empty) return false;
+            float d = (a.center - b.center).magnitude;
+            if (d > a.outer + b.outer) return false;
+            if (d <= a.inner + b.inner) return true;
+            if (a.corners == null) (a, b) = (b, a);
+            List<Vector2> axes = Normals(a.corners);
+            if (b.corners != null) axes.AddRange(Normals(b.corners));
+            else axes.Add(b.center - a.corners.OrderBy(p => (p - b.center).sqrMagnitude).First());
+            foreach (Vector2 axis in axes)
+            {
+                Vector2 n = axis.normalized;
+                a.Project(n, out float minA, out float maxA);
+                b.Project(n, out float minB, out float maxB);
                 if (maxA < minB || maxB < minA) return false;
             }
             return true;
@@ -51,7 +93,7 @@ namespace UnityEngine
         static List<Vector2> Normals(Vector2[] pts)
             => pts.Select((p, i) => { Vector2 e = pts[(i + 1) % pts.Length] - p; return new Vector2(-e.y, e.x); }).ToList();
 
-        // The bounding circle of a polygon, for a quick first test.
+        // The circle around a polygon, from the mean of its corners.
         protected static Vector2[] Around(Vector2[] pts, out Vector2 center, out float radius)
         {
             Vector2 c = pts.Length == 0 ? Vector2.zero : pts.Aggregate(Vector2.zero, (s, p) => s + p) / pts.Length;
