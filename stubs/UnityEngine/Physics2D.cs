@@ -30,6 +30,7 @@ namespace UnityEngine
         internal sealed class Shape
         {
             public readonly Vector2[] corners;
+            public readonly List<Vector2> normals = new List<Vector2>();   // unit edge normals
             public readonly Vector2 center;
             public readonly float outer, inner;
 
@@ -40,8 +41,11 @@ namespace UnityEngine
                 if (corners == null) return;
                 for (int i = 0; i < corners.Length; i++)
                 {
-                    Vector2 edge = corners[(i + 1) % corners.Length] - corners[i], to = center - corners[i];
-                    if (edge.sqrMagnitude > 1e-12f) inner = Mathf.Min(inner, Mathf.Abs(edge.x * to.y - edge.y * to.x) / edge.magnitude);
+                    Vector2 edge = corners[(i + 1) % corners.Length] - corners[i];
+                    if (edge.sqrMagnitude <= 1e-12f) continue;
+                    Vector2 n = new Vector2(-edge.y, edge.x).normalized;
+                    normals.Add(n);
+                    inner = Mathf.Min(inner, Mathf.Abs(Vector2.Dot(n, center - corners[i])));
                 }
             }
 
@@ -77,21 +81,16 @@ namespace UnityEngine
             if (d > a.outer + b.outer) return false;
             if (d <= a.inner + b.inner) return true;
             if (a.corners == null) (a, b) = (b, a);
-            List<Vector2> axes = Normals(a.corners);
-            if (b.corners != null) axes.AddRange(Normals(b.corners));
-            else axes.Add(b.center - a.corners.OrderBy(p => (p - b.center).sqrMagnitude).First());
-            foreach (Vector2 axis in axes)
+            IEnumerable<Vector2> axes = b.corners != null ? a.normals.Concat(b.normals)
+                : a.normals.Append((b.center - a.corners.OrderBy(p => (p - b.center).sqrMagnitude).First()).normalized);
+            foreach (Vector2 n in axes)
             {
-                Vector2 n = axis.normalized;
                 a.Project(n, out float minA, out float maxA);
                 b.Project(n, out float minB, out float maxB);
                 if (maxA < minB || maxB < minA) return false;
             }
             return true;
         }
-
-        static List<Vector2> Normals(Vector2[] pts)
-            => pts.Select((p, i) => { Vector2 e = pts[(i + 1) % pts.Length] - p; return new Vector2(-e.y, e.x); }).ToList();
 
         // The circle around a polygon, from the mean of its corners.
         protected static Vector2[] Around(Vector2[] pts, out Vector2 center, out float radius)
