@@ -42,6 +42,8 @@ public static class MainScene
             Engine.KeepAsAsset(enemy);
             foreach (EnemyType t in enemies.enemyTypes) t.prefab = enemy;
         });
+        // 与 Unity 一样，加载后立刻跑第一帧（各脚本的 Start 在此），玩家的输入只在它之后到达
+        Engine.Step(Commands.Frame);
     }
 
     // 子物体；给出像素尺寸时带一张空白占位贴图（100 像素 = 1 世界单位）

@@ -10,6 +10,7 @@ public class JobTests
     public void Start_MenuHoldsTheGameUntilTheButtonStartsTheZoom()
     {
         Play.Load();
+        Assert.Equal("●●●●●", Commands.Dots());
         Play.Do("move 1 1", "aim 3 0", "fire on", "wait 5");
         Assert.Equal("开始游戏", GameObject.Find("btn_start").transform.Find("txt").GetComponent<Text>().text);
         Assert.Equal(12f, Play.Size, 2);
@@ -291,7 +292,6 @@ public class JobTests
     public void ButtonJuice_HoverScalesWithAWobbleLeaveEasesBackClickSounds()
     {
         Play.Load();
-        Play.Do("wait 0.1");
         Play.Sounds();
         Transform button = GameObject.Find("btn_start").transform;
         Play.Do("hover btn_start", "wait 0.1");

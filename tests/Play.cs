@@ -16,11 +16,13 @@ static class Play
 
     public static void Load() => MainScene.Load(1);
 
-    /// <summary>Loads the scene, clicks the start button and waits out the intro.</summary>
+    /// <summary>Loads the scene, clicks the start button first thing and waits out the intro.</summary>
     public static void Begin()
     {
         Load();
-        Do("wait 0.1", "click btn_start", "wait 1.1");
+        Do("click btn_start");
+        Assert.Contains("get_more_buff", Sounds());
+        Do("wait 1.1");
         Assert.True(GameIntro.Instance.CanControl);
         Engine.SpeakerLog.Clear();
     }
