@@ -38,14 +38,14 @@ public static class Commands
                 Input.mouseScrollDelta = new Vector2(0f, n);
                 Engine.Step(Frame);
                 return true;
-            case "hover" when w.Length == 2 && GameObject.Find(w[1]) != null:
-                Engine.Pointer<IPointerEnterHandler>(GameObject.Find(w[1]), (h, e) => h.OnPointerEnter(e));
+            case "hover" when w.Length == 2 && GameObject.Find(w[1]) is GameObject over:
+                Engine.Pointer<IPointerEnterHandler>(over, (h, e) => h.OnPointerEnter(e));
                 return true;
-            case "leave" when w.Length == 2 && GameObject.Find(w[1]) != null:
-                Engine.Pointer<IPointerExitHandler>(GameObject.Find(w[1]), (h, e) => h.OnPointerExit(e));
+            case "leave" when w.Length == 2 && GameObject.Find(w[1]) is GameObject left:
+                Engine.Pointer<IPointerExitHandler>(left, (h, e) => h.OnPointerExit(e));
                 return true;
-            case "click" when w.Length == 2 && GameObject.Find(w[1]) != null:
-                Engine.Pointer<IPointerClickHandler>(GameObject.Find(w[1]), (h, e) => h.OnPointerClick(e));
+            case "click" when w.Length == 2 && GameObject.Find(w[1]) is GameObject clicked:
+                Engine.Pointer<IPointerClickHandler>(clicked, (h, e) => h.OnPointerClick(e));
                 return true;
             case "preset" when w.Length == 2 && int.TryParse(w[1], out int p):
                 GameManager.Instance.activePreset = p;

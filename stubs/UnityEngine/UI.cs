@@ -18,20 +18,20 @@ namespace UnityEngine
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition;
 
-        /// <summary>Where the pivot stands on the screen; a canvas fills the screen.</summary>
+        // The rect this one is laid out in; none for a canvas, which fills the screen.
+        RectTransform Container => GetComponent<Canvas>() != null ? null : parent as RectTransform;
+
+        /// <summary>Where the pivot stands on the screen.</summary>
         internal Vector2 ScreenPivot()
         {
-            Vector2 screen = new Vector2(Screen.width, Screen.height);
-            if (GetComponent<Canvas>() != null || !(parent is RectTransform p))
-                return new Vector2(screen.x * pivot.x, screen.y * pivot.y);
+            RectTransform p = Container;
+            if (p is null) return Scale(new Vector2(Screen.width, Screen.height), pivot);
             Vector2 size = p.ScreenSize(), corner = p.ScreenPivot() - Scale(size, p.pivot);
             return corner + Scale(size, anchorMin + Scale(anchorMax - anchorMin, pivot)) + anchoredPosition;
         }
 
         Vector2 ScreenSize()
-            => GetComponent<Canvas>() != null || !(parent is RectTransform p)
-                ? new Vector2(Screen.width, Screen.height)
-                : Scale(p.ScreenSize(), anchorMax - anchorMin) + sizeDelta;
+            => Container is RectTransform p ? Scale(p.ScreenSize(), anchorMax - anchorMin) + sizeDelta : new Vector2(Screen.width, Screen.height);
 
         static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
     }
