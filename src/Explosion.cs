@@ -132,7 +132,7 @@ public class Explosion : MonoBehaviour
         var tex = new Texture2D(RES, RES, TextureFormat.RGBA32, false);
         tex.filterMode = FilterMode.Bilinear;
         Color[] px = new Color[RES * RES];
-        float cc = (RES - 1) / 2f;          // 圆心（像素坐标）
+        float cc = RES / 2f;                // 圆心（像素坐标）
         float rad = RES / 2f - 1.5f;        // 最大半径（像素）
         for (int y = 0; y < RES; y++)
             for (int x = 0; x < RES; x++)

@@ -592,7 +592,8 @@ public class GunAim : MonoBehaviour
                 return mr.sharedMaterial;
         }
 
-        // 2) 回退：URP / 默认 Sprite shader（每个子弹独立实例）
+        // 2) 回退：URP / 默认 Sprite shader（所有子弹共用一个实例）
+        if (fallbackMaterial != null) return fallbackMaterial;
         string[] urpNames = {
             "Universal Render Pipeline/2D/Sprite-Unlit-Default",
             "Universal Render Pipeline/2D/Sprite-Lit-Default",
@@ -603,13 +604,15 @@ public class GunAim : MonoBehaviour
             Shader sh = Shader.Find(n);
             if (sh != null)
             {
-                Material m = new Material(sh);
-                return m;
+                fallbackMaterial = new Material(sh);
+                return fallbackMaterial;
             }
         }
         // Null leaves the renderer without a material.
         return null;
     }
+
+    static Material fallbackMaterial;
 
     static Sprite fallbackSprite;
     static Sprite FallbackBulletSprite()
