@@ -1,5 +1,4 @@
 using UnityEngine;
-using UIText = UnityEngine.UI.Text;
 
 public class CameraFollow : MonoBehaviour
 {
@@ -161,14 +160,12 @@ public class CameraFollow : MonoBehaviour
             // camera.
             if (rotElapsed <= rotInTime)
             {
-                float t = Mathf.Lerp(0f, rotTarget, Mathf.Clamp01(rotElapsed / Mathf.Max(0.0001f, rotInTime)));
-                rz = t;
+                rz = Mathf.Lerp(0f, rotTarget, Mathf.Clamp01(rotElapsed / Mathf.Max(0.0001f, rotInTime)));
             }
             else
             {
                 float k = Mathf.Clamp01((rotElapsed - rotInTime) / Mathf.Max(0.0001f, rotOutTime));
-                float back = Mathf.Lerp(rotTarget, 0f, k);
-                rz = back;
+                rz = Mathf.Lerp(rotTarget, 0f, k);
             }
             transform.rotation = Quaternion.Euler(0f, 0f, rz);
             if (rotElapsed >= rotInTime + rotOutTime)

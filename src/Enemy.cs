@@ -100,7 +100,7 @@ public class Enemy : MonoBehaviour
 
         if (player != null)
         {
-            Vector2 dir = (Vector2)(player.position - transform.position);
+            Vector2 dir = player.position - transform.position;
             // Below this squared distance the direction is too short to normalise reliably, so the
             // enemy holds still on top of the player.
             if (dir.sqrMagnitude > 0.001f)

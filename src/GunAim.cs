@@ -174,7 +174,7 @@ public class GunAim : MonoBehaviour
                     gunBarrel = b;
                     // The barrel's rest position is captured once, when the barrel is first found.
                     // Recoil and the spring back both measure from this point.
-                    barrelBaseLocal = (Vector2)b.localPosition;
+                    barrelBaseLocal = b.localPosition;
                 }
             }
             if (muzzle == null)
@@ -240,7 +240,7 @@ public class GunAim : MonoBehaviour
                 if (b != null)
                 {
                     gunBarrel = b;
-                    barrelBaseLocal = (Vector2)b.localPosition;
+                    barrelBaseLocal = b.localPosition;
                 }
             }
             if (muzzle == null)
@@ -322,7 +322,7 @@ public class GunAim : MonoBehaviour
             // spreadFlip carries the sign from one shot to the next.
             float off = (spreadAngle * 0.5f) * (spreadFlip ? -1f : 1f);
             spreadFlip = !spreadFlip;
-            fireDir = (Vector2)(Quaternion.Euler(0f, 0f, off) * fireDir);
+            fireDir = Quaternion.Euler(0f, 0f, off) * fireDir;
         }
 
         // 狂暴：核心机制——每枪累积枪口偏离（应用到真枪口），不是子弹抖动
@@ -355,7 +355,7 @@ public class GunAim : MonoBehaviour
                 // Spreads the shots symmetrically around fireDir. With n = 3 and a stagger of 12,
                 // the offsets are -12, 0 and +12 degrees; with n = 2 they are -6 and +6.
                 float off = (i - (n - 1) * 0.5f) * stagger;   // 按角度错开
-                dir = (Vector2)(Quaternion.Euler(0f, 0f, off) * fireDir);
+                dir = Quaternion.Euler(0f, 0f, off) * fireDir;
             }
             // Piercing layers apply only while the fire-speed buff is active. Other shots get 0.
             int penetration = (boostActive && playerBuff != null) ? playerBuff.PenetrationLayers : 0;
@@ -533,7 +533,7 @@ public class GunAim : MonoBehaviour
         float recoil = (playerBuff != null && playerBuff.FireSpeedActive) ? boostGunRecoilOffset : gunRecoilOffset;
         if (gunBarrel != null && recoil > 0.0001f)
         {
-            Vector2 lp = (Vector2)gunBarrel.localPosition;
+            Vector2 lp = gunBarrel.localPosition;
             // The barrel's offset is set relative to barrelBaseLocal rather than to its current
             // position, so rapid shots never push it further back than the recoil amount.
             lp.x = barrelBaseLocal.x - recoil;   // localPosition 是 node_gun 内局部坐标：左负/右正，后坐=往 -x 缩

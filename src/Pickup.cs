@@ -103,7 +103,7 @@ public class Pickup : MonoBehaviour
                 if (y < top || y > bottom) continue;  // 透明（在三角上下范围之外）
 
                 // 这一行到三角尖端的相对距离 k=(y-top)/(bottom-top)
-                float k = (float)(y - top) / (bottom - top);
+                float k = (y - top) / (bottom - top);
                 float span = px / 2f * k;       // 这一行向两侧均等伸出的宽度
                 float leftBound = centerX - span;
                 float rightBound = centerX + span;
