@@ -55,15 +55,15 @@ public class Bullet : MonoBehaviour
     public void Init(Vector2 dir, float moveSpeed, float damageValue, int penLayers, bool explosionBullet = false, bool homingBullet = false, float lifeSeconds = 5f)
     {
         // 清除残留的速度 / 角速度，防止出现「放大旋转」的初速度。
-        Rigidbody2D rb0 = GetComponent<Rigidbody2D>();
-        if (rb0 != null)
+        Rigidbody2D rb = GetComponent<Rigidbody2D>();
+        if (rb != null)
         {
-            rb0.velocity = Vector2.zero;
-            rb0.angularVelocity = 0f;
+            rb.velocity = Vector2.zero;
+            rb.angularVelocity = 0f;
         }
         // 确保碰撞体处于启用状态。
-        CircleCollider2D c0 = GetComponent<CircleCollider2D>();
-        if (c0 != null) c0.enabled = true;
+        CircleCollider2D col = GetComponent<CircleCollider2D>();
+        if (col != null) col.enabled = true;
 
         // Normalized so speed alone sets distance per second; a zero vector stays zero and the
         // bullet never moves.

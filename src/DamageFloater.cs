@@ -38,14 +38,14 @@ public class DamageFloater : MonoBehaviour
         t.horizontalOverflow = HorizontalWrapMode.Overflow;
         t.verticalOverflow = VerticalWrapMode.Overflow;
 
-        RectTransform rt2 = t.GetComponent<RectTransform>();
-        rt2.sizeDelta = new Vector2(100, 50);
-        rt2.anchorMin = new Vector2(0.5f, 0.5f);
-        rt2.anchorMax = new Vector2(0.5f, 0.5f);
-        rt2.pivot = new Vector2(0.5f, 0.5f);
+        RectTransform textRect = t.GetComponent<RectTransform>();
+        textRect.sizeDelta = new Vector2(100, 50);
+        textRect.anchorMin = new Vector2(0.5f, 0.5f);
+        textRect.anchorMax = new Vector2(0.5f, 0.5f);
+        textRect.pivot = new Vector2(0.5f, 0.5f);
 
         DamageFloater df = go.AddComponent<DamageFloater>();
-        df.rt = rt2;
+        df.rt = textRect;
         df.txt = t;
         df.canvasRect = canvasRect;
         df.worldPos = worldPos;
@@ -81,8 +81,8 @@ public class DamageFloater : MonoBehaviour
     {
         timer += Time.deltaTime;
         // Progress runs from 0 to 1 over lifetime; the object is destroyed once it reaches 1.
-        float num = timer / Mathf.Max(0.0001f, lifetime);
-        if (num >= 1f)
+        float progress = timer / Mathf.Max(0.0001f, lifetime);
+        if (progress >= 1f)
         {
             Destroy(gameObject);
             return;
@@ -117,7 +117,7 @@ public class DamageFloater : MonoBehaviour
         }
 
         // 缩放：从 1.35 过渡到 endScale
-        float s = Mathf.Lerp(1.35f, endScale, Mathf.Clamp01(num));
+        float s = Mathf.Lerp(1.35f, endScale, Mathf.Clamp01(progress));
         transform.localScale = new Vector3(s, s, 1f);
     }
 }

@@ -380,12 +380,12 @@ public class GunAim : MonoBehaviour
         go.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
 
         // 用精灵本体尺寸反算缩放，世界大小 = size（不关联主角/不写死图片大小）
-        float px = sprite.bounds.size.x;        // 图片本体世界宽
+        float width = sprite.bounds.size.x;     // 图片本体世界宽
         // A zero-width sprite would divide by zero, so its width is treated as 1 world unit.
-        if (px < 0.0001f) px = 1f;
+        if (width < 0.0001f) width = 1f;
         // Scales uniformly so the world width equals size. For example, a 0.1-unit-wide sprite
         // with size 0.2 gets a scale of 2.
-        float scale = size / px;
+        float scale = size / width;
         go.transform.localScale = new Vector3(scale, scale, 1f);
 
         SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
@@ -620,27 +620,27 @@ public class GunAim : MonoBehaviour
         // Cached in a static field, so the texture is generated only once across all instances.
         if (fallbackSprite != null) return fallbackSprite;
         // 兜底：程序生成的 16x16 白色方块子弹
-        const int FAL = 16;
-        Texture2D t = new Texture2D(FAL, FAL, TextureFormat.RGBA32, false);
+        const int RES = 16;
+        Texture2D t = new Texture2D(RES, RES, TextureFormat.RGBA32, false);
         t.filterMode = FilterMode.Bilinear;
         t.wrapMode = TextureWrapMode.Clamp;
-        Color[] cols = new Color[FAL * FAL];
+        Color[] cols = new Color[RES * RES];
         // 白色方块：边缘按到边距离渐隐（约 2px）
         float FADE = 2f;
-        for (int y = 0; y < FAL; y++)
-            for (int x = 0; x < FAL; x++)
+        for (int y = 0; y < RES; y++)
+            for (int x = 0; x < RES; x++)
             {
-                float d1 = Mathf.Min(Mathf.Min(x, y), Mathf.Min(FAL - 1 - x, FAL - 1 - y));
-                // Alpha rises over about 2 pixels from each edge. An edge pixel has d1 = 0 and
-                // gets 0.25, d1 = 1 gets 0.75, and pixels from d1 = 2 inward are opaque.
-                float a = Mathf.Clamp01((d1 + 0.5f) / FADE);
-                cols[y * FAL + x] = new Color(1f, 1f, 1f, a);      // 白色 + 边缘透明
+                float d = Mathf.Min(Mathf.Min(x, y), Mathf.Min(RES - 1 - x, RES - 1 - y));
+                // Alpha rises over about 2 pixels from each edge. An edge pixel has d = 0 and
+                // gets 0.25, d = 1 gets 0.75, and pixels from d = 2 inward are opaque.
+                float a = Mathf.Clamp01((d + 0.5f) / FADE);
+                cols[y * RES + x] = new Color(1f, 1f, 1f, a);      // 白色 + 边缘透明
             }
         t.SetPixels(cols);
         t.Apply();
         // Pixels-per-unit equals the texture size, so the sprite is exactly 1 world unit wide
         // before FireOne rescales it.
-        fallbackSprite = Sprite.Create(t, new Rect(0, 0, FAL, FAL), 0.5f * Vector2.one, FAL);
+        fallbackSprite = Sprite.Create(t, new Rect(0, 0, RES, RES), 0.5f * Vector2.one, RES);
         return fallbackSprite;
     }
 }
