@@ -121,7 +121,7 @@ public class Pickup : MonoBehaviour
         tex.SetPixels(pixels);
         tex.Apply();
         // 纹理是 px×px 正方形，sprite 也 1:1
-        triangleSprite = Sprite.Create(tex, new Rect(0, 0, px, px), new Vector2(0.5f, 0.5f), 400f);
+        triangleSprite = Sprite.Create(tex, new Rect(0, 0, px, px), new Vector2(0.5f, 0.5f), px);
         return triangleSprite;
     }
 
